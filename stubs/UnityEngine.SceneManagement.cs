@@ -13,9 +13,7 @@ namespace UnityEngine.SceneManagement
             Engine.Objects.Clear();
             Engine.Routines.Clear();
             Engine.Touching.Clear();
-            Engine.Building = true;
             Engine.Scenes[sceneBuildIndex]();
-            Engine.Building = false;
             foreach (var o in Engine.Objects.ToArray())
                 foreach (var b in o.components.ToArray())
                     (b as MonoBehaviour)?.Wake();

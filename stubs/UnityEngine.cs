@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         public static readonly Dictionary<int, Action> Scenes = new Dictionary<int, Action>();
         public static readonly List<GameObject> Objects = new List<GameObject>();
-        public static bool Building;
         internal static readonly List<Coroutine> Routines = new List<Coroutine>();
         internal static readonly HashSet<(Collider2D, Collider2D)> Touching = new HashSet<(Collider2D, Collider2D)>();
 
@@ -74,8 +73,7 @@ namespace UnityEngine
                         field.SetValue(pair.Value, value != null && map.TryGetValue(value, out var own) ? own : value);
                     }
             copy.transform.position = position;
-            if (!Engine.Building)
-                foreach (var b in map.Values.OfType<MonoBehaviour>()) b.Wake();
+            foreach (var b in map.Values.OfType<MonoBehaviour>()) b.Wake();
             return copy;
         }
 
