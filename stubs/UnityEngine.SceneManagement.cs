@@ -14,9 +14,7 @@ namespace UnityEngine.SceneManagement
             Engine.Routines.Clear();
             Engine.Touching.Clear();
             Engine.Scenes[sceneBuildIndex]();
-            foreach (var o in Engine.Objects.ToArray())
-                foreach (var b in o.components.ToArray())
-                    (b as MonoBehaviour)?.Wake();
+            foreach (var b in Engine.Active<MonoBehaviour>()) b.Wake();
         }
     }
 }

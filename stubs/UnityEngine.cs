@@ -25,8 +25,9 @@ namespace UnityEngine
             foreach (var child in root.transform.children) Prefab(child.gameObject);
         }
 
-        static List<MonoBehaviour> Live() =>
-            Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
+        /// <summary>The components of type T on the scene's active objects.</summary>
+        internal static List<T> Active<T>() =>
+            Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
 
         public static void Frame(float seconds)
         {
@@ -34,10 +35,10 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             Time.frameCount++;
             List<MonoBehaviour> fresh;
-            while ((fresh = Live().Where(b => !b.started).ToList()).Count > 0)
+            while ((fresh = Active<MonoBehaviour>().Where(b => !b.started).ToList()).Count > 0)
                 foreach (var b in fresh) { b.started = true; b.Send("Start"); }
-            foreach (var b in Live()) b.Send("Update");
-            var colliders = Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider2D>()).ToList();
+            foreach (var b in Active<MonoBehaviour>()) b.Send("Update");
+            var colliders = Active<Collider2D>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
@@ -295,8 +296,7 @@ namespace UnityEngine
 
     public class Camera : Component
     {
-        public static Camera main =>
-            Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null);
+        public static Camera main => Engine.Active<Camera>().FirstOrDefault();
 
         /// <summary>The screen measures world units from the camera's centre.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 position) => transform.position + position;
@@ -312,8 +312,7 @@ namespace UnityEngine
     public static class Physics2D
     {
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) =>
-            Engine.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider2D>())
-                .Where(c => c.Overlaps(point, radius)).ToArray();
+            Engine.Active<Collider2D>().Where(c => c.Overlaps(point, radius)).ToArray();
     }
 
     public class Animator : Component
