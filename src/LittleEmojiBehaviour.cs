@@ -80,6 +80,11 @@ public class LittleEmojiBehaviour : MonoBehaviour
                         haveLetter = true;
                         m_letterImg.gameObject.SetActive(haveLetter);
                     }
+                    else
+                    {
+                        // No recipient: hand back the slot that IsCanWriteLetter took.
+                        m_loop.nowLetter--;
+                    }
                 }
 
                 StartCoroutine(WaitNextLetter());
