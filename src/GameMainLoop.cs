@@ -272,8 +272,7 @@ public class GameMainLoop : MonoBehaviour
         string id = "";
         while(true)
         {
-            string temp = Random.Range(1, 51).ToString();
-            id = temp;
+            id = Random.Range(1, 51).ToString();
             bool flag = false;
             foreach (var item in emojiLis)
             {
